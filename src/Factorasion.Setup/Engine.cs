@@ -2,11 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Microsoft.Win32;
 
 namespace Factorasion.Setup
 {
-    /// <summary>Progress gets the fraction done and the file at hand.</summary>
     internal static class Engine
     {
         /// <summary>The folder as typed, as a full path; an empty one throws ArgumentException.</summary>
@@ -27,6 +27,7 @@ namespace Factorasion.Setup
                     if (entries[i].Name != "")
                         entries[i].ExtractToFile(path, true);
                 }
+                File.WriteAllLines(Path.Combine(directory, "uninstall.txt"), entries.Where(e => e.Name != "").Select(e => e.FullName).Append("uninstall.exe").Append("uninstall.txt"));
             }
             var game = Path.Combine(directory, "Factorasion.exe");
             var uninstaller = Path.Combine(directory, "uninstall.exe");
@@ -48,13 +49,15 @@ namespace Factorasion.Setup
             foreach (var shortcut in new[] { Product.DesktopShortcut, Product.StartShortcut, Product.UninstallShortcut })
                 File.Delete(shortcut);
             Registry.CurrentUser.DeleteSubKeyTree(Product.UninstallKey, false);
-            var files = Directory.GetFiles(directory, "*", SearchOption.AllDirectories);
+            var files = File.ReadAllLines(Path.Combine(directory, "uninstall.txt")).Select(name => Path.Combine(directory, name)).ToArray();
             for (var i = 0; i < files.Length; i++)
             {
                 progress((double)i / files.Length, files[i]);
                 File.Delete(files[i]);
             }
-            Directory.Delete(directory, true);
+            foreach (var file in files)
+                for (var sub = Path.GetDirectoryName(file); sub.Length >= directory.TrimEnd('\\', '/').Length && Directory.Exists(sub) && !Directory.EnumerateFileSystemEntries(sub).Any(); sub = Path.GetDirectoryName(sub))
+                    Directory.Delete(sub);
             if (removeData && Directory.Exists(Product.SavesDirectory))
                 Directory.Delete(Product.SavesDirectory, true);
         }

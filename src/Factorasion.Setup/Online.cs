@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 namespace Factorasion.Setup
 {
-    /// <summary>The web setup: this exe with a .config whose PayloadUrl names the game's zip.</summary>
     internal static class Online
     {
         public static string Url { get; set; } = ConfigurationManager.AppSettings["PayloadUrl"];

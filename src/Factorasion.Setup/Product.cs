@@ -16,7 +16,6 @@ namespace Factorasion.Setup
         public static string UninstallShortcut => Path.Combine(GetFolderPath(SpecialFolder.Programs), "Uninstall " + Name + ".url");
         public static string SavesDirectory => Path.Combine(GetFolderPath(SpecialFolder.ApplicationData), Name);
 
-        /// <summary>The game's zip; the web setup points it at its download.</summary>
         public static string Payload { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Name + ".zip");
 
         public static bool HasPayload => File.Exists(Payload);

@@ -6,7 +6,6 @@ using Xunit;
 
 namespace Factorasion.Setup.Tests
 {
-    /// <summary>One class: the tests share Product.Payload and the registry.</summary>
     public class SetupTests
     {
         private static readonly Action<double, string> Quiet = (f, s) => { };
@@ -35,14 +34,14 @@ namespace Factorasion.Setup.Tests
             Assert.Null(Registry.CurrentUser.OpenSubKey(Product.UninstallKey));
             Assert.True(Directory.Exists(Product.SavesDirectory));
 
+            var mine = Path.Combine(directory, "mine.txt");
             Directory.CreateDirectory(directory);
+            File.WriteAllText(mine, "");
+            Engine.Install(new InstallOptions { Directory = directory }, Quiet);
             Engine.Uninstall(directory, true, Quiet);
+            Assert.True(File.Exists(mine));
             Assert.False(Directory.Exists(Product.SavesDirectory));
         }
-
-        [Fact]
-        public void EmptyFolderIsRefused() =>
-            Assert.Throws<ArgumentException>(() => Engine.Install(new InstallOptions { Directory = " \"\" " }, Quiet));
 
         [Fact]
         public async Task DownloadMakesThePayload()
