@@ -167,9 +167,9 @@ namespace Factorasion.Setup
         /// </summary>
         private static void ScheduleDelete(string file, string directory)
         {
-            var done = Path.Combine(directory, "uninstall.exe");
+            var uninstaller = Path.Combine(directory, "uninstall.exe");
             var tidy = File.Exists(Path.Combine(directory, "Factorasion.exe"))
-                ? "" : " & del /f /q \"" + done + "\" & rmdir \"" + directory + "\"";
+                ? "" : " & del /f /q \"" + uninstaller + "\" & rmdir \"" + directory + "\"";
             try
             {
                 Process.Start(new ProcessStartInfo("cmd.exe", "/c ping 127.0.0.1 -n 4 > nul & del /f /q \"" + file + "\"" + tidy)
